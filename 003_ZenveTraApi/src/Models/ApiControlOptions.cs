@@ -1,0 +1,11 @@
+namespace ZenveTraApi.Models
+{
+    public class ApiControlOptions
+    {
+        public string LimitDeviceAccess { get; set; }
+
+        public ApiControlOptions()
+        {
+        }
+    }
+}
