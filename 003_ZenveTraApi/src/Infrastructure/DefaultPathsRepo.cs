@@ -1,3 +1,4 @@
+using System.IO;
 using ZenveTraApi.Models;
 
 namespace ZenveTraApi.Infrastructure
@@ -9,13 +10,13 @@ namespace ZenveTraApi.Infrastructure
 
         public string JmiServerName { get; } = "JMI-Serwer.exe";
         public string JmiServerFullPath { get;}
-        public string JmiServerRelativeWorkingDirectory { get; } = ".\\ZenveTraAPIExchange";
+        public string JmiServerRelativeWorkingDirectory { get; } = Path.Combine(".", "ZenveTraAPIExchange");
         public string ApiSQLiteDatabase { get; set; } = "ZenveTraApiSqliteDb.db";
 
         public DefaultPathsRepo()
         {
-            this.SQLiteDatabase = JmiServerRelativeWorkingDirectory + "\\" + SqliteDbFileName;
-            this.JmiServerFullPath = JmiServerRelativeWorkingDirectory + "\\" + JmiServerName;
+            this.SQLiteDatabase = Path.Combine(JmiServerRelativeWorkingDirectory, SqliteDbFileName);
+            this.JmiServerFullPath = Path.Combine(JmiServerRelativeWorkingDirectory, JmiServerName);
         }
     }
 }

@@ -81,7 +81,7 @@ namespace ZenveTraApi.Pages
             {
                 CommandType = new CommandType()
                 {
-                    ApiCommands = ApiCommandsEnum.SetPaletteParamater,
+                    ApiCommands = ApiCommandsEnum.SetSpendDevice,
                     Receiver = CmdDeviceSerial.Split(",").ToList()
                 },
                 Language = CmdLanguage,

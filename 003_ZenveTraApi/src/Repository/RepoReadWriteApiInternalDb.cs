@@ -30,8 +30,8 @@ namespace ZenveTraApi.Repository
             get { 
               // The path is built from the process working directory at each call, so changing the
               // current directory after construction points every later connection at a different
-              // file. The separator is a literal backslash.
-              return Environment.CurrentDirectory+"\\"+_dbFileName;
+              // file.
+              return System.IO.Path.Combine(Environment.CurrentDirectory, _dbFileName);
             }
         }
 

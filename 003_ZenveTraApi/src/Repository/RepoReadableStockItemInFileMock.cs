@@ -1,4 +1,3 @@
-using TalroRo.Abstractions.RepoAbstraction;
 using TalroRo.Models.StockItems;
 using System;
 using System.Collections.Generic;

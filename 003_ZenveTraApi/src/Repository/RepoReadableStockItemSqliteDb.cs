@@ -1,6 +1,5 @@
 using ZenveTraApi.Infrastructure;
 using TalroRo.Abstractions.DbAbstraction;
-using TalroRo.Abstractions.RepoAbstraction;
 using TalroRo.Models.StockItems;
 using Microsoft.Data.Sqlite;
 using Microsoft.Extensions.Logging;

@@ -21,7 +21,7 @@ namespace ElteTixCommon.Services
 
         public DBSQLiteServices()
         {
-            string appdirectory = AppDomain.CurrentDomain.BaseDirectory + "\\ElteTixSqliteDb.db";
+            string appdirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ElteTixSqliteDb.db");
             string dbPath = Path.Combine(appdirectory);
             // The assignment inside the call sets the field and passes false, so DateTime values
             // are stored as text rather than ticks.

@@ -8,10 +8,12 @@ namespace TalroRo.Models.Enums
     /// </summary>
     public enum StatusEnum
     {
+        GeneralProblem = -4,
         Exception = -3,
         Failure = -2,
         Error = -1,
         Success = 0,
+        StatusOk = Success,
         Initiating = 1,
         Initiated = 2,
         Ready = 3,
@@ -47,6 +49,11 @@ namespace TalroRo.Models.Enums
         SQLiteDbOperationException = 701,
         SQLiteDbOperationFailed = 702,
         SQliteDocumentAlreadyExists = 703,
+        DocumentNotUnique = SQliteDocumentAlreadyExists,
+        StatusRejectedDoubledDocumentName = SQliteDocumentAlreadyExists,
+        DbReadError = 704,
+        RepoFailed = 705,
+        AlreadyAuthorized = 706,
 
         SQLiteUniqueConstraintBreach = 719,
         SQLiteProductsLikeOnServer = 720,
