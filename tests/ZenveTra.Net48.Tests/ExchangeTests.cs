@@ -52,7 +52,7 @@ namespace ZenveTra.Net48.Tests
         public void The_tools_exit_code_comes_back()
         {
             var failing = Path.Combine(_folder, "failing.sh");
-            File.WriteAllText(failing, "#!/bin/sh\nexit 3\n");
+            File.WriteAllText(failing, "#!/bin/sh\nsleep 1\nexit 3\n");
 
             Assert.Equal(3, new ProductsExchange(Tool(failing)).ImportProducts());
             Assert.Equal(3, new DocumentsExchange(Path.Combine(_folder, "JMI-Serwer.exe"), "ExportDocuments").ExportDocuments());
