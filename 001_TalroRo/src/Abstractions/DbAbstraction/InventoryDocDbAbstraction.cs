@@ -15,7 +15,7 @@ namespace TalroRo.Abstractions.DbAbstraction
         /// This value is the column name used in queries; it must stay in step with the DocTable1
         /// script.
         /// </summary>
-        public static string DocIloscZad = "DokIloscZad";
+        public static string DocIloscZad = "DocIloscZad";
         public static string DocDoEksportu = "DocDoEksportu";
         public static string DocIsCC = "DocIsCC";
 
