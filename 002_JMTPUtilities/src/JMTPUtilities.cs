@@ -71,8 +71,8 @@ namespace JMTPUtilities
 
         /// <summary>
         /// Downloads the database next to the executable, then deletes the device copy, then
-        /// uploads the local copy into the same device folder. The delete runs only after the local
-        /// file exists, so a failed download leaves the device file in place.
+        /// uploads the local copy into the same device folder. Each step runs only after the one
+        /// before it succeeded, so a failed download or delete leaves the device file in place.
         /// </summary>
         private void button4_Click(object sender, EventArgs e)
         {
@@ -85,9 +85,10 @@ namespace JMTPUtilities
                     // Only the id is used to find the object. The name given here becomes the
                     // local file name.
                     PortableDeviceFile selectedFile = new PortableDeviceFile(myGoodDevice.my_base_file_Id, "JMobileInwDatabase3.5v4.db", true);
-                    // Failure is reported through the returned text, not an exception, so success
-                    // is judged by the local file check below.
-                    MTP_DownloadFile(myGoodDevice.my_device_Id, selectedFile, AppDomain.CurrentDomain.BaseDirectory);
+                    // Failure is reported through the returned text, not an exception, so the text
+                    // of each step is thrown to the message below.
+                    string result = MTP_DownloadFile(myGoodDevice.my_device_Id, selectedFile, AppDomain.CurrentDomain.BaseDirectory);
+                    if (result != "") throw new Exception(result);
 
                     string s_src = AppDomain.CurrentDomain.BaseDirectory + "JMobileInwDatabase3.5v4.db";
                     if (File.Exists(s_src))
@@ -95,12 +96,14 @@ namespace JMTPUtilities
 
                         step = "Usuwanie pliku z terminala - start.";
                         selectedFile = new PortableDeviceFile(myGoodDevice.my_base_file_Id, "JMobileInwDatabase3.5v4.db", true);
-                        MTP_DeleteFile(myGoodDevice.my_device_Id, selectedFile);
+                        result = MTP_DeleteFile(myGoodDevice.my_device_Id, selectedFile);
+                        if (result != "") throw new Exception(result);
                         
                         step = "Kopiowanie pliku na terminal.";
                         // The upload creates a new object in my_device_folder_Id. After this,
                         // my_base_file_Id still holds the id of the object deleted above.
-                        MTP_TransferContentToDevice(myGoodDevice.my_device_Id, s_src, myGoodDevice.my_device_folder_Id);
+                        result = MTP_TransferContentToDevice(myGoodDevice.my_device_Id, s_src, myGoodDevice.my_device_folder_Id);
+                        if (result != "") throw new Exception(result);
                         
                      }
              
