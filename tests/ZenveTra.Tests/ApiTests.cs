@@ -84,6 +84,19 @@ namespace ZenveTra.Tests
         }
 
         [Fact]
+        public async Task Documents_keep_their_CC_flag_when_the_table_gains_CreatedAt()
+        {
+            _service.TerminalSql("DROP TABLE DocTable1; CREATE TABLE DocTable1(DocId INTEGER PRIMARY KEY AUTOINCREMENT, DocOpis NVARCHAR(100) NOT NULL UNIQUE," +
+                " DocIlosc FLOAT(8), DocTyp NVARCHAR(10), DocIloscZad FLOAT(8), DocDoEksportu BOOL, DocIsCC INTEGER);" +
+                " INSERT INTO DocTable1(DocOpis, DocTyp, DocIsCC) VALUES ('INW/CC', 'INW', 1)");
+
+            var document = (await Get("/InventoryDoc"))["items"].Single();
+
+            Assert.Equal("INW/CC", (string)document["name"]);
+            Assert.Equal(1, (int)document["docIsCC"]);
+        }
+
+        [Fact]
         public async Task A_document_upload_without_device_data_is_a_bad_request()
         {
             var response = await PostDocuments("{\"Items\":[]}");
@@ -113,17 +126,33 @@ namespace ZenveTra.Tests
         }
 
         [Theory]
-        [InlineData("/Import", "SuccessfulImportMessage", "ImportProducts")]
-        [InlineData("/Export", "SuccessfulExportMessage", "ExportDocuments")]
+        [InlineData("/Import", "ImportMessage", "ImportProducts")]
+        [InlineData("/Export", "ExportMessage", "ExportDocuments")]
         public async Task Import_and_export_run_the_exchange_tool_in_its_working_folder(string path, string message, string command)
         {
             Assert.Equal(HttpStatusCode.OK, (await _service.Http.GetAsync(path)).StatusCode);
 
             var answer = await (await _service.Http.PostAsync(path, null)).Content.ReadAsStringAsync();
 
-            Assert.Contains(message, answer);
+            Assert.Contains("Successful" + message, answer);
             Assert.EndsWith($" {command} {Path.Combine(_service.Folder, "ZenveTraAPIExchange")}",
                 File.ReadAllLines(_service.ExchangePath("JMI-Serwer.log")).Last());
+
+            var tool = _service.ExchangePath("JMI-Serwer.exe");
+            File.Move(tool, tool + ".away");
+            try
+            {
+                File.WriteAllText(tool, "#!/bin/sh\nexit 3\n");
+                File.SetUnixFileMode(tool, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+                var failed = await _service.Http.PostAsync(path, null);
+
+                Assert.Equal(HttpStatusCode.InternalServerError, failed.StatusCode);
+                Assert.Contains("Failed" + message, await failed.Content.ReadAsStringAsync());
+            }
+            finally
+            {
+                File.Move(tool + ".away", tool, true);
+            }
         }
 
         [Fact]

@@ -78,6 +78,9 @@ namespace ZenveTra.Tests
             Assert.Equal("/", response.Headers.Location.OriginalString);
             var row = (await Page("/Info")).Split("<tr>").Single(r => r.Contains(_serial));
             Assert.Contains("<td>Shelf tablet</td>\n                <td>False</td>\n                <td>True</td>\n                <td>False</td>", row);
+
+            var cleared = await _service.PostForm("/Update?id=" + _serial, "", ("currentDeviceData.SerialNumber", _serial), ("currentDeviceData.DeviceName", ""));
+            Assert.Equal(HttpStatusCode.Redirect, cleared.StatusCode);
         }
 
         [Fact]

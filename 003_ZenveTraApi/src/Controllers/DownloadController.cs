@@ -83,7 +83,7 @@ namespace ZenveTraApi.Controllers
 
                     var json = JsonConvert.SerializeObject(ret);
 
-                    return Ok(json);
+                    return StatusCode(StatusCodes.Status500InternalServerError, json);
                 }
             }
             else

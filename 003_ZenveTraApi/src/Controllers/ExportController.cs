@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Localization;
 using Microsoft.Extensions.Logging;
@@ -58,12 +59,12 @@ namespace ZenveTraApi.Controllers
             var jmiLauncher = new JmiLauncher(_logger);
 
             var exitCode = jmiLauncher.LaunchDocumentsExport(_pathsRepo.JmiServerName, _pathsRepo.JmiServerRelativeWorkingDirectory, "ExportDocuments");
-            var msgList = new ApiMessagesList() { Items = new List<string>() { $"{_stringLocalizer["SuccessfulExportMessage"]}" } };
+            var msgList = new ApiMessagesList() { Items = new List<string>() { $"{_stringLocalizer[exitCode == 0 ? "SuccessfulExportMessage" : "FailedExportMessage"]}" } };
             string howreAreyou = JsonConvert.SerializeObject(msgList);
 
             MessagePrinter.Info("", true);
 
-            return Ok(howreAreyou);
+            return exitCode == 0 ? Ok(howreAreyou) : StatusCode(StatusCodes.Status500InternalServerError, howreAreyou);
         }
     }
 }

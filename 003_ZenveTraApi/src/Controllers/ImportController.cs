@@ -1,6 +1,7 @@
 using ZenveTraApi.Infrastructure;
 using ZenveTraApi.Repository;
 using TalroRo.Models.API;
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Localization;
 using Microsoft.Extensions.Logging;
@@ -64,10 +65,10 @@ namespace ZenveTraApi.Controllers
             var jmiLauncher = new JmiLauncher(_logger);
 
             var exitCode = jmiLauncher.LaunchProductImport(_pathsRepo.JmiServerName, _pathsRepo.JmiServerRelativeWorkingDirectory,"ImportProducts");
-            var msgList = new ApiMessagesList() { Items = new List<string>() { $"{_stringLocalizer["SuccessfulImportMessage"]}" } };
+            var msgList = new ApiMessagesList() { Items = new List<string>() { $"{_stringLocalizer[exitCode == 0 ? "SuccessfulImportMessage" : "FailedImportMessage"]}" } };
             string howreAreyou = JsonConvert.SerializeObject(msgList);
 
-            return Ok(howreAreyou);
+            return exitCode == 0 ? Ok(howreAreyou) : StatusCode(StatusCodes.Status500InternalServerError, howreAreyou);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using ZenveTraApi.Models;
 using ZenveTraApi.Repository;
 using Microsoft.AspNetCore.Mvc.RazorPages;
@@ -19,7 +20,7 @@ namespace ZenveTraApi.Pages
         /// <summary>
         /// Loads recent history entries for the page to list.
         /// </summary>
-        public async void OnGet()
+        public async Task OnGet()
         {
             lastDayHistory = await _apiInternalDb.GetHistory();
         }

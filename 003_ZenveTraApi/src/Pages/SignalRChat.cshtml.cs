@@ -11,7 +11,7 @@ namespace ZenveTraApi.Pages
         private readonly ILogger<SignalRChatModel> _logger;
 
 
-        public string StartTime = "Start " + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+        public string StartTime = "Start " + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 
 
         public SignalRChatModel(ILogger<SignalRChatModel> logger)

@@ -21,7 +21,7 @@ namespace ZenveTraApi.Pages
         /// <summary>
         /// Ids of 9 characters or fewer are ignored and leave the form empty.
         /// </summary>
-        public async void OnGet(string id)
+        public async Task OnGet(string id)
         {
             if (string.IsNullOrWhiteSpace(id) || id.Length <= 9)
             {

@@ -59,10 +59,9 @@ namespace ZenveTraApi.Repository
                 if (!System.IO.File.Exists(DbFullPath))
                 {
                     _logger?.LogInformation($"File doesn't exist: {pathsRepo.ApiSQLiteDatabase}. Creating new database file in {DbFullPath}");
-                    // The returned task isn't awaited, so the constructor can finish before the
-                    // tables exist; a failure here is only logged inside CreateNewDbAsync and
-                    // doesn't reach the caller.
-                    CreateNewDbAsync();
+                    // The constructor waits for the tables; a failure here is only logged inside
+                    // CreateNewDbAsync and doesn't reach the caller.
+                    CreateNewDbAsync().Wait();
                 }
                 return;
             }
@@ -71,7 +70,7 @@ namespace ZenveTraApi.Repository
             if (!System.IO.File.Exists(DbFullPath))
             {
                 _logger.LogInformation($"File doesn't exist at {DbFullPath}. Creating new default database...");
-                CreateNewDbAsync();
+                CreateNewDbAsync().Wait();
             }
         }
 
@@ -381,8 +380,8 @@ namespace ZenveTraApi.Repository
             {
                 var param = command.CreateParameter();
                 param.ParameterName = name;
-                // A null value is assigned as null, not DBNull.Value.
-                param.Value = value;
+                // A null value is stored as DBNull.Value, as a parameter can't be executed with null.
+                param.Value = value ?? DBNull.Value;
                 command.Parameters.Add(param);
             }
             catch (Exception e)

@@ -21,8 +21,7 @@ namespace ZenveTraApi.Repository
         private ILogger<RepoReadableStockItemSqliteDb> _logger;
         private string _dbPath;
         /// <summary>
-        /// Instance-level list that GetAll appends to, so repeated calls on the same instance
-        /// return headers already read by earlier calls as well.
+        /// Instance-level list that GetAll fills anew on each call.
         /// </summary>
         private List<InventoryDocument> _documents;
         
@@ -62,6 +61,7 @@ namespace ZenveTraApi.Repository
             
             var connection = GetDbConnection(_dbPath);
             SqliteTransaction transaction = null;
+            _documents = new List<InventoryDocument>();
 
             using (connection)
             {
@@ -200,7 +200,7 @@ namespace ZenveTraApi.Repository
                                            + InventoryDocDbAbstraction.DocId
                                            + " = @DocId";
 
-                    var intRes = command.ExecuteNonQueryAsync();
+                    var intRes = await command.ExecuteNonQueryAsync();
 
                     command.Parameters.Clear();
                     AddParamToCommand("@DocId1", docId, command);
@@ -210,7 +210,7 @@ namespace ZenveTraApi.Repository
                                            + InventoryDocDbAbstraction.PosDocId1
                                            + " = @DocId1";
 
-                    intRes = command.ExecuteNonQueryAsync();
+                    intRes = await command.ExecuteNonQueryAsync();
                     
                     transaction?.Commit();
 
@@ -381,6 +381,15 @@ namespace ZenveTraApi.Repository
                             }
                         }
 
+                        // Added before the rebuild below, which carries this column over.
+                        if (!isDocCCColCreated)
+                        {
+                            var commandUpdate = connection.CreateCommand();
+                            commandUpdate.CommandText = "ALTER TABLE " + InventoryDocDbAbstraction.DbTable 
+                                                         + " ADD COLUMN "+InventoryDocDbAbstraction.DocIsCC+" INTEGER";
+                            commandUpdate.ExecuteNonQuery();
+                        }
+
                         if (!isCreateAtColUpdated)
                         {
                             var commandUpdate = connection.CreateCommand();
@@ -400,8 +409,7 @@ namespace ZenveTraApi.Repository
                             commandUpdate = connection.CreateCommand();
                             // SQLite cannot change a column's constraints in place, so the table
                             // is renamed, recreated with CreatedAt NOT NULL, refilled and the old
-                            // copy dropped. The rebuilt table has no CC column, so the step below
-                            // adds it in the same run.
+                            // copy dropped, with the CC column added above.
                             commandUpdate.CommandText = @"
 PRAGMA [main].legacy_alter_table = 'on';
 
@@ -418,10 +426,11 @@ CREATE TABLE [main].[DocTable1](
   [DocTyp] NVARCHAR(10), 
   [DocIloscZad] FLOAT(8), 
   [DocDoEksportu] BOOL, 
-  [CreatedAt] TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP);
+  [CreatedAt] TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP, 
+  [DocIsCC] INTEGER);
 
-INSERT INTO [main].[DocTable1]([rowid], [DocId], [DocOpis], [DocIlosc], [DocTyp], [DocIloscZad], [DocDoEksportu], [CreatedAt])
-SELECT [rowid], [DocId], [DocOpis], [DocIlosc], [DocTyp], [DocIloscZad], [DocDoEksportu], [CreatedAt]
+INSERT INTO [main].[DocTable1]([rowid], [DocId], [DocOpis], [DocIlosc], [DocTyp], [DocIloscZad], [DocDoEksportu], [CreatedAt], [DocIsCC])
+SELECT [rowid], [DocId], [DocOpis], [DocIlosc], [DocTyp], [DocIloscZad], [DocDoEksportu], [CreatedAt], [DocIsCC]
 FROM [main].[_sqliteexpert_temp_table_1];
 
 DROP TABLE IF EXISTS [main].[_sqliteexpert_temp_table_1];
@@ -433,16 +442,6 @@ PRAGMA [main].foreign_keys = 'on';
 PRAGMA [main].legacy_alter_table = 'off';
 ";
                             commandUpdate.ExecuteNonQuery();                                    
-                        }
-
-                        // Checked after the rebuild because the recreated table does not carry
-                        // this column.
-                        if (!isDocCCColCreated)
-                        {
-                            var commandUpdate = connection.CreateCommand();
-                            commandUpdate.CommandText = "ALTER TABLE " + InventoryDocDbAbstraction.DbTable 
-                                                         + " ADD COLUMN "+InventoryDocDbAbstraction.DocIsCC+" INTEGER";
-                            commandUpdate.ExecuteNonQuery();
                         }
                     }
 

@@ -36,9 +36,8 @@ namespace ZenveTraApi.Repository
 
         public async Task<Dictionary<string, string>> GetDictionary()
         {
-            // Rows are added to the same dictionary on every call and it is never cleared, so a
-            // second call meets keys already present and Add throws; the catch turns that into
-            // DbReadError.
+            // Each call reads into a new dictionary, so a second call sees the current rows.
+            Settings = new Dictionary<string, string>();
             await ReadParamSettingsFromDB();
             // The status from the read is dropped; on a read error the caller still gets whatever
             // was collected before the failure.
