@@ -3,6 +3,8 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading.Tasks;
 using ElteTixCommon.Models.DBModels.Enums;
 using ElteTixCommon.Services;
@@ -145,6 +147,27 @@ namespace ZenveTra.Tests
             Assert.Equal(60, (int)ended["batteryLevelEnd"]);
             Assert.NotEqual(JTokenType.Null, ended["usedSecond"].Type);
             Assert.Equal(_phone, (string)ended["customerPhone"]);
+        }
+
+        [Fact]
+        public async Task The_hub_client_reports_a_failed_connect_and_send_and_connects_again_after_a_close()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var freePort = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var errors = new ConcurrentQueue<string>();
+            var unreachable = new SignalRAPIService("localhost", freePort);
+            unreachable.OnReceivedMessage += (sender, e) => errors.Enqueue(e.Message);
+
+            await unreachable.ConnectAsync();
+            await unreachable.SendMessageAsync("tester", "lost");
+            Assert.Equal(2, errors.Count);
+
+            var client = new SignalRAPIService("localhost", 5000);
+            await client.hubConnection.StopAsync();
+            for (int i = 0; i < 50 && client.hubConnection.State != HubConnectionState.Connected; i++) await Task.Delay(100);
+            Assert.Equal(HubConnectionState.Connected, client.hubConnection.State);
         }
 
         private string RunClient(string message)

@@ -95,11 +95,13 @@ namespace ZenveTra.Tests
             Session("E", "800000052", BatteryPowerSource.Battery);
 
             Session("E", "800000052", BatteryPowerSource.AC);
+            _database.InsertOrUpdate(new DeviceOperation { DeviceIdSerial = _serial + "E", CustomerPhone = "800000053", PowerSource = BatteryPowerSource.Usb, BatteryLevel = 40 });
 
             var sessions = Filtered(null, null);
             Assert.NotNull(sessions.Single(s => s.CustomerPhone == "800000052").DateEnd);
             Assert.Equal(50, sessions.Single(s => s.CustomerPhone == "800000052").BatteryLevelEnd);
             Assert.Null(sessions.Single(s => s.CustomerPhone == "800000051").DateEnd);
+            Assert.Equal(40, sessions.Single(s => s.CustomerPhone == "800000053").BatteryLevelEnd);
         }
 
         [Fact]

@@ -288,14 +288,13 @@ namespace ElteTixCommon.Services
                 var currentOperation =
                 _database.Table<Operations>().OrderByDescending(x => x.Id).Where(m => m.DeviceId == _DeviceId).FirstOrDefaultAsync().Result;
 
-                if (currentOperation is null)
+                // A newest session that has already ended is kept, and this end is stored alone.
+                if (currentOperation is null || currentOperation.DateEnd != null)
                 {
                     resultDb = _database.InsertAsync(CreateInsertEndOperation(deviceOperation)).Result;
                 }
                 else
                 {
-                    // Updates the newest session even if it already has an end, which resets its
-                    // end time and battery level.
                     resultDb = _database.UpdateAsync(CreateUpdateEndOperation(deviceOperation, currentOperation)).Result;
                 }
             }

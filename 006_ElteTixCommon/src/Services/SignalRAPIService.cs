@@ -21,8 +21,11 @@ namespace ElteTixCommon.Services
         {
             var returnValue = new List<string>();
             // Returns and empties the shared buffer, so each message is handed out once.
-            returnValue.AddRange(LastMessages);
-            LastMessages.Clear();
+            lock (LastMessages)
+            {
+                returnValue.AddRange(LastMessages);
+                LastMessages.Clear();
+            }
             return returnValue;
         }
 
@@ -55,7 +58,7 @@ namespace ElteTixCommon.Services
                 Init(ip ?? SignalRAPI.IPAddress, port ?? SignalRAPI.Port);
                 var _ = hubConnection.StartAsync();
                 // Blocks the constructor up to Timeout while connecting.
-                if (Task.WhenAny(_, Task.Delay(Timeout)).Result == _)
+                if (Task.WhenAny(_, Task.Delay(Timeout)).Result == _ && _.Status == TaskStatus.RanToCompletion)
                 {
                     IsConnected = true;
                 }
@@ -70,10 +73,10 @@ namespace ElteTixCommon.Services
         {
             var _url = $"http://{ip}:{port}/SignalRChat/chathub";
             hubConnection = new HubConnectionBuilder().WithUrl(_url).Build();
-            // After a close, a reconnect is tried; ConnectAsync returns at once if IsConnected is
-            // still true.
+            // After a close, a reconnect is tried.
             hubConnection.Closed += async (error) =>
             {
+                IsConnected = false;
                 OnConnectionClosed?.Invoke(this, new MessageEventArgs("Connection closed..."));
                 try
                 {
@@ -89,7 +92,7 @@ namespace ElteTixCommon.Services
             hubConnection.On<string, string>("ReceiveMessage", (user, message) =>
             {
                 var newMessage = $"{message}";
-                LastMessages.Add(newMessage);
+                lock (LastMessages) LastMessages.Add(newMessage);
                 OnReceivedMessage?.Invoke(this, new MessageEventArgs(user, message));
             });
 
@@ -106,6 +109,8 @@ namespace ElteTixCommon.Services
                 var _ = hubConnection.InvokeAsync("SendMessage", user, message);
                 if (await Task.WhenAny(_, Task.Delay(Timeout)) == _)
                 {
+                    // A failed task throws here, to the catch below.
+                    await _;
                     IsConnected = true;
                 }
                 else
@@ -132,6 +137,8 @@ namespace ElteTixCommon.Services
                 var _ = hubConnection.StartAsync();
                 if (await Task.WhenAny(_, Task.Delay(Timeout)) == _)
                 {
+                    // A failed task throws here, to the catch below.
+                    await _;
                     IsConnected = true;
                 }
                 else
