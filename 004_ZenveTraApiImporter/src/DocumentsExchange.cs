@@ -37,12 +37,12 @@ namespace ZenveTraApiImporter
         /// </summary>
         public int ExportDocuments()
         {
-            // WorkingDirectory is taken from the path before the ".\" prefix is expanded, so a
-            // relative default yields a relative working directory.
+            // WorkingDirectory is taken from the path with the ".\" prefix expanded, so a
+            // relative default yields the tool's folder under the application base directory.
             try
             {   
                 //Starting process for export documents
-                var startInfo = new ProcessStartInfo { WorkingDirectory = Path.GetDirectoryName(importApp) };
+                var startInfo = new ProcessStartInfo { WorkingDirectory = Path.GetDirectoryName(importApp.Replace(@".\", AppDomain.CurrentDomain.BaseDirectory)) };
 
                 //Convert file path to full work path
                 importApp = importApp.Replace(@".\", AppDomain.CurrentDomain.BaseDirectory);

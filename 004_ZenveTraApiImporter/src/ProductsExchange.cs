@@ -37,12 +37,12 @@ namespace ZenveTraApiImporter
         /// </summary>
         public int ImportProducts()
         {
-            // The working directory is derived before ".\" is replaced with the application base
-            // directory, so it keeps the unexpanded form.
+            // WorkingDirectory is taken from the path with the ".\" prefix expanded, so a
+            // relative default yields the tool's folder under the application base directory.
             try
             {   
                 //Synchronous starting process for import products
-                var startInfo = new ProcessStartInfo { WorkingDirectory = Path.GetDirectoryName(importApp) };
+                var startInfo = new ProcessStartInfo { WorkingDirectory = Path.GetDirectoryName(importApp.Replace(@".\", AppDomain.CurrentDomain.BaseDirectory)) };
 
                 //Convert file path to full work path
                 importApp = importApp.Replace(@".\", AppDomain.CurrentDomain.BaseDirectory);

@@ -36,7 +36,7 @@ namespace ZenveTraApiImporter
                 dir = Path.GetDirectoryName(baseFile);
                 // The directory is created first because File.Create fails if the parent directory
                 // does not exist.
-                if (!Directory.Exists(dir))
+                if (!string.IsNullOrEmpty(dir) && !Directory.Exists(dir))
                 {
                     Directory.CreateDirectory(dir);
                 }
