@@ -14,7 +14,7 @@ namespace ElteTix.Client
             string appName=AppDomain.CurrentDomain.FriendlyName;
             Console.WriteLine("Start "+appName);
             if (args.Length > 0)
-                await SendMessage(appName,string.Join("",args)); 
+                await SendMessage(appName,string.Join(" ",args)); 
             Console.WriteLine("End " + appName);
         }
         static async Task SendMessage(string sender,string msg)
