@@ -41,11 +41,11 @@ namespace ZenveTraApiImporter
             // relative default yields the tool's folder under the application base directory.
             try
             {   
-                //Synchronous starting process for import products
-                var startInfo = new ProcessStartInfo { WorkingDirectory = Path.GetDirectoryName(importApp.Replace(@".\", AppDomain.CurrentDomain.BaseDirectory)) };
-
                 //Convert file path to full work path
                 importApp = importApp.Replace(@".\", AppDomain.CurrentDomain.BaseDirectory);
+
+                //Synchronous starting process for import products
+                var startInfo = new ProcessStartInfo { WorkingDirectory = Path.GetDirectoryName(importApp) };
                 startInfo.FileName = importApp;
                 startInfo.Arguments = arguments;
                 var p = Process.Start(startInfo);
