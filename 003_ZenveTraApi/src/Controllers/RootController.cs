@@ -1,4 +1,4 @@
-using TestAPI_01.Models;
+using ZenveTraApi.Models;
 using Microsoft.AspNetCore.Mvc;
 using NLog;
 using System.Net;

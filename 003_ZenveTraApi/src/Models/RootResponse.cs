@@ -1,4 +1,4 @@
-namespace TestAPI_01.Models
+namespace ZenveTraApi.Models
 {
     /// <summary>
     /// Links to the service's resources, returned by GET /root.
