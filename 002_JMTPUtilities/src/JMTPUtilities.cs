@@ -108,9 +108,9 @@ namespace JMTPUtilities
                      }
              
                 }
-                catch (Exception k)
+                catch (Exception ex)
                 {
-                    System.Windows.Forms.MessageBox.Show("Błąd: " + step + "\r\n" + k.Message.ToString());
+                    System.Windows.Forms.MessageBox.Show("Błąd: " + step + "\r\n" + ex.Message);
                 }
 
 
@@ -118,8 +118,8 @@ namespace JMTPUtilities
         }
         /// <summary>
         /// Turns a device object id into a folder or file wrapper. Objects whose content type
-        /// equals g or the functional-object type become folders. Everything else becomes a file.
-        /// On any COM failure it never throws: it returns a PortableDeviceFile with IsFile true,
+        /// equals the folder or the functional-object type become folders. Everything else becomes a
+        /// file. On any COM failure it never throws: it returns a PortableDeviceFile with IsFile true,
         /// the exception text in ErrorMsg, and whatever name had been read so far, which may be
         /// empty.
         /// </summary>
@@ -151,10 +151,10 @@ namespace JMTPUtilities
                 objectProperties.GetGuidValue(ref tagNaam, out contentype);
 
                 // Content types treated as folders.
-                var g = new Guid(0x27E2E392, 0xA111, 0x48E0, 0xAB, 0x0C, 0xE1, 0x77, 0x05, 0xA0, 0x5F, 0x85);
+                var folderContentType = new Guid(0x27E2E392, 0xA111, 0x48E0, 0xAB, 0x0C, 0xE1, 0x77, 0x05, 0xA0, 0x5F, 0x85);
                 // Guid	WPD_CONTENT_TYPE_FUNCTIONAL_OBJECT = 99ED0160-17FF-4c44-9D98-1D7A6F941921 
-                var g2 = new Guid(0x99ED0160, 0x17FF, 0x4c44, 0x9D, 0x98, 0x1D, 0x7A, 0x6F, 0x94, 0x19, 0x21);
-                if (contentype == g || contentype == g2)
+                var functionalObjectContentType = new Guid(0x99ED0160, 0x17FF, 0x4c44, 0x9D, 0x98, 0x1D, 0x7A, 0x6F, 0x94, 0x19, 0x21);
+                if (contentype == folderContentType || contentype == functionalObjectContentType)
                 {
                     isFile = false;
                     return new PortableDeviceFolder(objectId, name, isFile);

@@ -60,11 +60,11 @@ namespace ZenveTraApi.Controllers
 
             var exitCode = jmiLauncher.LaunchDocumentsExport(_pathsRepo.JmiServerName, _pathsRepo.JmiServerRelativeWorkingDirectory, "ExportDocuments");
             var msgList = new ApiMessagesList() { Items = new List<string>() { $"{_stringLocalizer[exitCode == 0 ? "SuccessfulExportMessage" : "FailedExportMessage"]}" } };
-            string howreAreyou = JsonConvert.SerializeObject(msgList);
+            string json = JsonConvert.SerializeObject(msgList);
 
             MessagePrinter.Info("", true);
 
-            return exitCode == 0 ? Ok(howreAreyou) : StatusCode(StatusCodes.Status500InternalServerError, howreAreyou);
+            return exitCode == 0 ? Ok(json) : StatusCode(StatusCodes.Status500InternalServerError, json);
         }
     }
 }

@@ -66,9 +66,9 @@ namespace ZenveTraApi.Controllers
 
             var exitCode = jmiLauncher.LaunchProductImport(_pathsRepo.JmiServerName, _pathsRepo.JmiServerRelativeWorkingDirectory,"ImportProducts");
             var msgList = new ApiMessagesList() { Items = new List<string>() { $"{_stringLocalizer[exitCode == 0 ? "SuccessfulImportMessage" : "FailedImportMessage"]}" } };
-            string howreAreyou = JsonConvert.SerializeObject(msgList);
+            string json = JsonConvert.SerializeObject(msgList);
 
-            return exitCode == 0 ? Ok(howreAreyou) : StatusCode(StatusCodes.Status500InternalServerError, howreAreyou);
+            return exitCode == 0 ? Ok(json) : StatusCode(StatusCodes.Status500InternalServerError, json);
         }
     }
 }

@@ -49,7 +49,7 @@ namespace ZenveTraApi.Controllers
         [ProducesResponseType((int)HttpStatusCode.OK)]
         public async Task<ActionResult<ApiJsonJsOperationsCollectionPaged>> GetAllJsoperationsAsync([FromQuery] QueryParametersPageSizeExtended queryParams)
         {
-            var reqClientIp = HttpContext.Request.Headers["X-DeviceId"];
+            var reqDeviceId = HttpContext.Request.Headers["X-DeviceId"];
 
             //Parse query params
             var param = new DeviceOperationFilters()

@@ -36,7 +36,7 @@ namespace ZenveTraApi.Controllers
         [ProducesResponseType((int)HttpStatusCode.OK)]
         public async Task<ActionResult<ApiJsonStockItemCollectionPaged>> GetAllProductsAsync([FromQuery] QueryParametersPageSize queryParams)
         {
-            var reqClientIp = HttpContext.Request.Headers["X-DeviceId"];
+            var reqDeviceId = HttpContext.Request.Headers["X-DeviceId"];
 
             //Create ApiJsonStockItemCollectionPaged
             var objectsList = await _repoReadable.GetAll();

@@ -16,7 +16,7 @@ namespace ZenveTraApi.Pages
     {
         private readonly IDBServices _dBServices;
 
-        private ISignalRAPIService _signalRServiceTest;
+        private ISignalRAPIService _signalRService;
         public string CommandReturn { get; set; }
 
         [BindProperty]
@@ -33,10 +33,10 @@ namespace ZenveTraApi.Pages
 
         public IEnumerable<Devices> deviceStatuses { get; set; }
 
-        public RTCTools(IDBServices dBServices, ISignalRAPIService signalRServiceTest)
+        public RTCTools(IDBServices dBServices, ISignalRAPIService signalRService)
         {
             _dBServices = dBServices;
-            _signalRServiceTest = signalRServiceTest;
+            _signalRService = signalRService;
         }
 
         public void OnGet()
@@ -50,16 +50,16 @@ namespace ZenveTraApi.Pages
         {
             int TimeInSecond = 3;
 
-            _signalRServiceTest.GetLastMessages();
+            _signalRService.GetLastMessages();
             DateTime TimeStart = DateTime.Now;
 
 
-            await _signalRServiceTest.SendMessageAsync("API", "GetDeviceStatus");
+            await _signalRService.SendMessageAsync("API", "GetDeviceStatus");
 
             await Task.Delay(TimeInSecond * 1000);
 
             CommandReturn = TimeStart.ToString("HH:mm:ss") + Environment.NewLine +
-                $"Messagess Qty: {_signalRServiceTest.GetLastMessages().Count}" + Environment.NewLine +
+                $"Messagess Qty: {_signalRService.GetLastMessages().Count}" + Environment.NewLine +
                  DateTime.Now.ToString("HH:mm:ss");
 
             this.deviceStatuses = _dBServices.GetDevices().Where(m => m.LastStatusUpdate > TimeStart.AddSeconds(-5));
@@ -69,8 +69,8 @@ namespace ZenveTraApi.Pages
 
         public async Task OnPostSetCradleBlink()
         {
-            await _signalRServiceTest.SendMessageAsync("API", "UnCradle");
-            CommandReturn = _signalRServiceTest.GetLastTime() + " => " + string.Join(Environment.NewLine, _signalRServiceTest.GetLastMessages().ToArray());
+            await _signalRService.SendMessageAsync("API", "UnCradle");
+            CommandReturn = _signalRService.GetLastTime() + " => " + string.Join(Environment.NewLine, _signalRService.GetLastMessages().ToArray());
 
             this.deviceStatuses = _dBServices.GetDevices();
         }
@@ -91,9 +91,9 @@ namespace ZenveTraApi.Pages
             };
 
 
-            await _signalRServiceTest.SendMessageAsync("API", JSonHelpers.MessageSerialize(cmdSetSpendDevice) ?? "");
+            await _signalRService.SendMessageAsync("API", JSonHelpers.MessageSerialize(cmdSetSpendDevice) ?? "");
 
-            CommandReturn = _signalRServiceTest.GetLastTime() + " => " + string.Join(Environment.NewLine, _signalRServiceTest.GetLastMessages().ToArray());
+            CommandReturn = _signalRService.GetLastTime() + " => " + string.Join(Environment.NewLine, _signalRService.GetLastMessages().ToArray());
 
             this.deviceStatuses = _dBServices.GetDevices();
         }

@@ -89,8 +89,8 @@ namespace ZenveTraApi.Repository
                 // Both CREATE TABLE statements run in one transaction, so a failure in either
                 // leaves neither table behind.
                 transaction = (IDbTransaction)await dbConnection.BeginTransactionAsync();
-                var check_command = new SqliteCommand($"{API_DB_CREATION_SQL}", dbConnection, transaction as SqliteTransaction);
-                await check_command.ExecuteNonQueryAsync();
+                var command = new SqliteCommand($"{API_DB_CREATION_SQL}", dbConnection, transaction as SqliteTransaction);
+                await command.ExecuteNonQueryAsync();
                 transaction.Commit();
             }
             catch(Exception ex)
@@ -314,13 +314,13 @@ namespace ZenveTraApi.Repository
                     return list;
                 while (await reader.ReadAsync())
                 {
-                    HistoryEntry Thistory = new HistoryEntry
+                    HistoryEntry entry = new HistoryEntry
                     {
                         SerialNumber = reader.GetString(0),
                         OperationType = reader.GetString(1),
                         OperationAt = reader.GetDateTime(2),
                     };
-                    list.Add(Thistory);
+                    list.Add(entry);
                 }
             }
             catch (Exception ex)

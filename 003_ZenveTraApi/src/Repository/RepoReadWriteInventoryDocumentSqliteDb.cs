@@ -97,17 +97,17 @@ namespace ZenveTraApi.Repository
                         {
                             try
                             {
-                                var position = BuildInventoryPositionOnDocumentDro(reader);
+                                var position = BuildInventoryPositionOnDocumentDAL(reader);
 
                                 //NOTE: to many attempts to find in collection (it could be done after reading docs table)
                                 _documents.FirstOrDefault(d => d.Id == position.ParentId)
                                             ?.Positions.Add(position);
                             }
-                            catch (Exception ple)
+                            catch (Exception ex)
                             {
                                 // Column 0 is the parent document id, read again here only to say
                                 // which document the bad row belonged to.
-                                _logger.LogError(ple, "error in doc position, docid = " + reader.GetString(0));
+                                _logger.LogError(ex, "error in doc position, docid = " + reader.GetString(0));
                             }
                         }
 
@@ -128,7 +128,7 @@ namespace ZenveTraApi.Repository
         /// Column order must match commonPositionsColumns in GetAll: parent id, barcode, amount,
         /// expected amount.
         /// </summary>
-        private static InventoryPositionOnDocumentDAL BuildInventoryPositionOnDocumentDro(SqliteDataReader reader)
+        private static InventoryPositionOnDocumentDAL BuildInventoryPositionOnDocumentDAL(SqliteDataReader reader)
         {
             var position = new InventoryPositionOnDocumentDAL();
             
@@ -339,9 +339,9 @@ namespace ZenveTraApi.Repository
         {
             CheckUpdateDBDocTable1(dbPath);
 
-            var conn = new SqliteConnectionStringBuilder();
-            conn.DataSource = dbPath;
-            return new SqliteConnection(conn.ConnectionString);
+            var connectionStringBuilder = new SqliteConnectionStringBuilder();
+            connectionStringBuilder.DataSource = dbPath;
+            return new SqliteConnection(connectionStringBuilder.ConnectionString);
         }
 
         /// <summary>
@@ -353,9 +353,9 @@ namespace ZenveTraApi.Repository
             //NOTE: [TEMP] for updating DB schema
             try
             {
-                var conn = new SqliteConnectionStringBuilder();
-                conn.DataSource = dbPath;
-                using (var connection = new SqliteConnection(conn.ConnectionString))
+                var connectionStringBuilder = new SqliteConnectionStringBuilder();
+                connectionStringBuilder.DataSource = dbPath;
+                using (var connection = new SqliteConnection(connectionStringBuilder.ConnectionString))
                 {
                     connection.Open();
                     var command = connection.CreateCommand();

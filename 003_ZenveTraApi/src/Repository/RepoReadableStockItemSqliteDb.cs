@@ -71,19 +71,19 @@ namespace ZenveTraApi.Repository
         {
             // The returned list is the shared field that the next read clears and refills, so a
             // caller holding it sees its contents change.
-            await ReadStocItemFromDB();
+            await ReadStockItemFromDB();
             return _stockItems;
         }
 
         public async Task<IEnumerable<StockItem>> GetBarcode(string barcode)
         {
-            await ReadStocItemFromDB();
+            await ReadStockItemFromDB();
             // Filtering happens in memory after every row is loaded; the ToList copy is not
             // affected by later reads.
             return _stockItems.Where(item => item.BarCode == barcode).ToList();
         }
 
-        private async Task ReadStocItemFromDB()
+        private async Task ReadStockItemFromDB()
         {
             // Clearing first stops repeated calls from piling up rows; on a read error the list
             // holds only the rows read before the failure, and no error reaches the caller beyond

@@ -87,7 +87,7 @@ namespace ElteTixCommon.Services
                 }
                 // DateTime default value; a session inserted as an end without a start carries
                 // this as its DateStart.
-                DateTime _DateStartAbstract = new DateTime(0001, 1, 1);
+                DateTime _DateStartDefault = DateTime.MinValue;
 
                 var condition = new List<System.Linq.Expressions.Expression<Func<Operations, bool>>>();
                 if ((opFilters.DateStart != null && opFilters.DateEnd != null))
@@ -95,7 +95,7 @@ namespace ElteTixCommon.Services
                     // With a date range, a row matches if it started on or after the range start,
                     // or if it has no real start and ended inside the range.
                     condition.Add(a => (a.DateStart >= opFilters.DateStart
-                    || ((a.DateStart == _DateStartAbstract) &&
+                    || ((a.DateStart == _DateStartDefault) &&
                         a.DateEnd <= _DateEnd &&
                         a.DateEnd >= opFilters.DateStart
                       )));

@@ -115,9 +115,9 @@ namespace ElteTixCommon.Services
         #region DeviceOperation
         private int SaveDeviceOperation(string message)
         {
-            DeviceOperation deviceStatus = JSonHelpers.MessageDeSerialize<DeviceOperation>(message);
+            DeviceOperation deviceOperation = JSonHelpers.MessageDeSerialize<DeviceOperation>(message);
 
-            return dbServices.InsertOrUpdate(deviceStatus);
+            return dbServices.InsertOrUpdate(deviceOperation);
         }
         #endregion
 
@@ -142,9 +142,9 @@ namespace ElteTixCommon.Services
               
                 commandType = messageType?.CommandType;
             }
-            catch (Exception rpo)
+            catch (Exception ex)
             {
-                File.AppendAllTextAsync("Log_message_error.txt", Environment.NewLine + " " + _user + " => " + message + Environment.NewLine + "Command Error = " + rpo.Message + Environment.NewLine);
+                File.AppendAllTextAsync("Log_message_error.txt", Environment.NewLine + " " + _user + " => " + message + Environment.NewLine + "Command Error = " + ex.Message + Environment.NewLine);
             }
 
             return commandType;

@@ -56,9 +56,9 @@ namespace ElteTixCommon.Services
             {
 
                 Init(ip ?? SignalRAPI.IPAddress, port ?? SignalRAPI.Port);
-                var _ = hubConnection.StartAsync();
+                var startTask = hubConnection.StartAsync();
                 // Blocks the constructor up to Timeout while connecting.
-                if (Task.WhenAny(_, Task.Delay(Timeout)).Result == _ && _.Status == TaskStatus.RanToCompletion)
+                if (Task.WhenAny(startTask, Task.Delay(Timeout)).Result == startTask && startTask.Status == TaskStatus.RanToCompletion)
                 {
                     IsConnected = true;
                 }
@@ -71,8 +71,8 @@ namespace ElteTixCommon.Services
 
         public void Init(string ip, int port)
         {
-            var _url = $"http://{ip}:{port}/SignalRChat/chathub";
-            hubConnection = new HubConnectionBuilder().WithUrl(_url).Build();
+            var url = $"http://{ip}:{port}/SignalRChat/chathub";
+            hubConnection = new HubConnectionBuilder().WithUrl(url).Build();
             // After a close, a reconnect is tried.
             hubConnection.Closed += async (error) =>
             {
@@ -106,11 +106,11 @@ namespace ElteTixCommon.Services
         {
             try
             {
-                var _ = hubConnection.InvokeAsync("SendMessage", user, message);
-                if (await Task.WhenAny(_, Task.Delay(Timeout)) == _)
+                var sendTask = hubConnection.InvokeAsync("SendMessage", user, message);
+                if (await Task.WhenAny(sendTask, Task.Delay(Timeout)) == sendTask)
                 {
                     // A failed task throws here, to the catch below.
-                    await _;
+                    await sendTask;
                     IsConnected = true;
                 }
                 else
@@ -134,11 +134,11 @@ namespace ElteTixCommon.Services
 
             try
             {
-                var _ = hubConnection.StartAsync();
-                if (await Task.WhenAny(_, Task.Delay(Timeout)) == _)
+                var startTask = hubConnection.StartAsync();
+                if (await Task.WhenAny(startTask, Task.Delay(Timeout)) == startTask)
                 {
                     // A failed task throws here, to the catch below.
-                    await _;
+                    await startTask;
                     IsConnected = true;
                 }
                 else
