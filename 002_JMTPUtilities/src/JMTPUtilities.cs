@@ -141,13 +141,13 @@ namespace JMTPUtilities
                 tagNaam = new PortableDeviceApiLib._tagpropertykey();
                 // Pid 4 with this group is the same key written as PKEY_WPD_OBJECT_NAME on upload.
                 tagNaam.fmtid = new System.Guid(0xEF6B490D, 0x5CD8, 0x437A, 0xAF, 0xFC, 0xDA, 0x8B, 0x60, 0xEE, 0x4A, 0x3C);
-                tagNaam.pid = (uint)4;
+                tagNaam.pid = 4;
                 objectProperties.GetStringValue(ref tagNaam, out name);
                 // Get Type
                 Guid contentype;
                 tagNaam = new PortableDeviceApiLib._tagpropertykey();
                 tagNaam.fmtid = new System.Guid(0xEF6B490D, 0x5CD8, 0x437A, 0xAF, 0xFC, 0xDA, 0x8B, 0x60, 0xEE, 0x4A, 0x3C);
-                tagNaam.pid = (uint)7;
+                tagNaam.pid = 7;
                 objectProperties.GetGuidValue(ref tagNaam, out contentype);
 
                 // Content types treated as folders.
@@ -166,7 +166,7 @@ namespace JMTPUtilities
                     // named by their original file name, while folders keep the pid 4 name. If
                     // this read throws, the catch returns a file whose Name is still the pid 4
                     // value read at 102.
-                    tagNaam.pid = (uint)12;
+                    tagNaam.pid = 12;
                     objectProperties.GetStringValue(ref tagNaam, out name);
                     return new PortableDeviceFile(objectId, name, isFile);
                 }
@@ -233,7 +233,7 @@ namespace JMTPUtilities
                             if (fetched > 0)
                             {
                                 IEnumPortableDeviceObjectIDs objectIds2;
-                                content.EnumObjects(0, objectID.ToString(), null, out objectIds2);
+                                content.EnumObjects(0, objectID, null, out objectIds2);
                                 uint fetched2 = 0;
                                 do
                                 {
@@ -252,7 +252,7 @@ namespace JMTPUtilities
                                         if (string.IsNullOrEmpty(info.ErrorMsg))
                                         {
                                             IEnumPortableDeviceObjectIDs objectIds3;
-                                            content.EnumObjects(0, objectID2.ToString(), null, out objectIds3);
+                                            content.EnumObjects(0, objectID2, null, out objectIds3);
                                             uint fetched3 = 0;
                                             do
                                             {
@@ -273,18 +273,18 @@ namespace JMTPUtilities
                                                         // Each match adds four lines in this order: device,
                                                         // storage, level-two object, matched child.
                                                         list_devices.Add("Urządzenie: " + my_device_id);
-                                                        list_devices.Add("Dysk: " + objectID.ToString());
+                                                        list_devices.Add("Dysk: " + objectID);
                                                         if (info.IsFile == true)
                                                             temp_str = "Plik: ";
                                                         else
                                                             temp_str = "Katalog: ";
 
-                                                        list_devices.Add(temp_str + info.Name + " = " + objectID2.ToString());
+                                                        list_devices.Add(temp_str + info.Name + " = " + objectID2);
                                                         if (info3.IsFile == true)
                                                             temp_str = "Plik: ";
                                                         else
                                                             temp_str = "Katalog: ";
-                                                        list_devices.Add(temp_str + info3.Name + " = " + objectID3.ToString());
+                                                        list_devices.Add(temp_str + info3.Name + " = " + objectID3);
                                                      }
 
                                                 }
@@ -361,7 +361,7 @@ namespace JMTPUtilities
                             if (fetched > 0)
                             {
                                 IEnumPortableDeviceObjectIDs objectIds2;
-                                content.EnumObjects(0, objectID.ToString(), null, out objectIds2);
+                                content.EnumObjects(0, objectID, null, out objectIds2);
                                 uint fetched2 = 0;
                                 do
                                 {
@@ -377,7 +377,7 @@ namespace JMTPUtilities
                                             // enumerated even when the level-two properties could
                                             // not be read.
                                             IEnumPortableDeviceObjectIDs objectIds3;
-                                            content.EnumObjects(0, objectID2.ToString(), null, out objectIds3);
+                                            content.EnumObjects(0, objectID2, null, out objectIds3);
                                             uint fetched3 = 0;
                                             do
                                             {
@@ -397,20 +397,20 @@ namespace JMTPUtilities
                                                     myGoodDevice.my_base_file_Id = objectID3;
                                                     myGoodDevice.my_device_folder_Id = objectID2;
                                                     list_devices.Add("Urządzenie: " + my_device_id);
-                                                    list_devices.Add("Dysk: " + objectID.ToString());
+                                                    list_devices.Add("Dysk: " + objectID);
                                                     if (info.IsFile == true)
                                                         temp_str = "Plik: ";
                                                     else
                                                         temp_str = "Katalog: ";
 
-                                                    list_devices.Add(temp_str + info.Name + " = " + objectID2.ToString());
+                                                    list_devices.Add(temp_str + info.Name + " = " + objectID2);
                                                     if (info3.IsFile == true)
                                                         temp_str = "Plik: ";
                                                     else
                                                         temp_str = "Katalog: ";
-                                                    list_devices.Add(temp_str + info3.Name + " = " + objectID3.ToString());
+                                                    list_devices.Add(temp_str + info3.Name + " = " + objectID3);
 
-                                                        list_files.Add(new MTP_MyGoodDeviceAndPhotos.MyPhotos { my_photo_file_Id = objectID3.ToString(), my_photo_file_name = info3.Name });
+                                                        list_files.Add(new MTP_MyGoodDeviceAndPhotos.MyPhotos { my_photo_file_Id = objectID3, my_photo_file_name = info3.Name });
 
 
                                                 }
@@ -479,7 +479,7 @@ namespace JMTPUtilities
                             if (fetched > 0)
                             {
                                 IEnumPortableDeviceObjectIDs objectIds2;
-                                content.EnumObjects(0, objectID.ToString(), null, out objectIds2);
+                                content.EnumObjects(0, objectID, null, out objectIds2);
                                 uint fetched2 = 0;
                                 do
                                 {
@@ -494,7 +494,7 @@ namespace JMTPUtilities
                                         if (info.Name == par_folder_name)
                                         {
                                             IEnumPortableDeviceObjectIDs objectIds3;
-                                            content.EnumObjects(0, objectID2.ToString(), null, out objectIds3);
+                                            content.EnumObjects(0, objectID2, null, out objectIds3);
                                             uint fetched3 = 0;
                                             do
                                             {
@@ -506,7 +506,7 @@ namespace JMTPUtilities
                                                     if (info3.Name == par_subfolder_name)
                                                     { 
                                                         IEnumPortableDeviceObjectIDs objectIds4;
-                                                        content.EnumObjects(0, objectID3.ToString(), null, out objectIds4);
+                                                        content.EnumObjects(0, objectID3, null, out objectIds4);
                                                         uint fetched4 = 0;
                                                         do
                                                         {
@@ -527,20 +527,20 @@ namespace JMTPUtilities
                                                                         // the subfolder that holds the matched object.
                                                                         myGoodDevice.my_device_folder_Id = objectID2;
                                                                         list_devices.Add("Urządzenie: " + my_device_id);
-                                                                        list_devices.Add("Dysk: " + objectID.ToString());
+                                                                        list_devices.Add("Dysk: " + objectID);
                                                                         if (info.IsFile == true)
                                                                             temp_str = "Plik: ";
                                                                         else
                                                                             temp_str = "Katalog: ";
 
-                                                                        list_devices.Add(temp_str + info.Name + " = " + objectID2.ToString());
+                                                                        list_devices.Add(temp_str + info.Name + " = " + objectID2);
                                                                         if (info4.IsFile == true)
                                                                             temp_str = "Plik: ";
                                                                         else
                                                                             temp_str = "Katalog: ";
-                                                                        list_devices.Add(temp_str + info4.Name + " = " + objectID4.ToString());
+                                                                        list_devices.Add(temp_str + info4.Name + " = " + objectID4);
 
-                                                                        list_files.Add(new MTP_MyGoodDeviceAndPhotos.MyPhotos { my_photo_file_Id = objectID4.ToString(), my_photo_file_name = info4.Name });
+                                                                        list_files.Add(new MTP_MyGoodDeviceAndPhotos.MyPhotos { my_photo_file_Id = objectID4, my_photo_file_name = info4.Name });
                                                                     }
 
                                                                 }
@@ -589,7 +589,7 @@ namespace JMTPUtilities
                 PortableDeviceApiLib._tagpropertykey PKEY_WPD_RESOURCE_DEFAULT;
                 PKEY_WPD_RESOURCE_DEFAULT = new PortableDeviceApiLib._tagpropertykey();
                 PKEY_WPD_RESOURCE_DEFAULT.fmtid = new System.Guid(0xE81E79BE, 0x34F0, 0x41BF, 0xB5, 0x3F, 0xF1, 0xA0, 0x6A, 0xE8, 0x78, 0x42);
-                PKEY_WPD_RESOURCE_DEFAULT.pid = (uint)0;
+                PKEY_WPD_RESOURCE_DEFAULT.pid = 0;
                 // Mode 0 opens the resource for reading.
                 resources.GetStream(file.Id, ref PKEY_WPD_RESOURCE_DEFAULT, 0, ref optimalTransferSize, out wpdStream);
                 System.Runtime.InteropServices.ComTypes.IStream sourceStream = wpdStream as System.Runtime.InteropServices.ComTypes.IStream;
@@ -613,7 +613,7 @@ namespace JMTPUtilities
             }
             catch (Exception ex)
             {
-                result = "Błąd: MTP_DownloadFile (" + ex.Message.ToString() + ")";
+                result = "Błąd: MTP_DownloadFile (" + ex.Message + ")";
             }
             return result;
         }
@@ -627,7 +627,7 @@ namespace JMTPUtilities
             PortableDeviceApiLib._tagpropertykey PKEY_GenericFile_FormatCode;
             PKEY_GenericFile_FormatCode = new PortableDeviceApiLib._tagpropertykey();
             PKEY_GenericFile_FormatCode.fmtid = new System.Guid(0xEF6B490D, 0x5CD8, 0x437A, 0xAF, 0xFC, 0xDA, 0x8B, 0x60, 0xEE, 0x4A, 0x3C);
-            PKEY_GenericFile_FormatCode.pid = (uint)2;
+            PKEY_GenericFile_FormatCode.pid = 2;
             propertyValues.SetStringValue(ref PKEY_GenericFile_FormatCode, value);
             propertyValues.GetValue(ref PKEY_GenericFile_FormatCode, out propvarValue);
         }
@@ -658,7 +658,7 @@ namespace JMTPUtilities
             }
             catch (Exception ex)
             {
-                result = "Błąd: MTP_DeleteFile (" + ex.Message.ToString() + ")";
+                result = "Błąd: MTP_DeleteFile (" + ex.Message + ")";
             }
             return result;
 
@@ -678,7 +678,7 @@ namespace JMTPUtilities
             PortableDeviceApiLib._tagpropertykey PKEY_WPD_OBJECT_PARENT_ID;
             PKEY_WPD_OBJECT_PARENT_ID = new PortableDeviceApiLib._tagpropertykey();
             PKEY_WPD_OBJECT_PARENT_ID.fmtid = new System.Guid(0xEF6B490D, 0x5CD8, 0x437A, 0xAF, 0xFC, 0xDA, 0x8B, 0x60, 0xEE, 0x4A, 0x3C);
-            PKEY_WPD_OBJECT_PARENT_ID.pid = (uint)3;
+            PKEY_WPD_OBJECT_PARENT_ID.pid = 3;
             values.SetStringValue(ref PKEY_WPD_OBJECT_PARENT_ID, parentObjectId);
 
             // Describe the properties of the file we're going to transfer.
@@ -690,7 +690,7 @@ namespace JMTPUtilities
             PortableDeviceApiLib._tagpropertykey PKEY_WPD_OBJECT_SIZE;
             PKEY_WPD_OBJECT_SIZE = new PortableDeviceApiLib._tagpropertykey();
             PKEY_WPD_OBJECT_SIZE.fmtid = new System.Guid(0xEF6B490D, 0x5CD8, 0x437A, 0xAF, 0xFC, 0xDA, 0x8B, 0x60, 0xEE, 0x4A, 0x3C);
-            PKEY_WPD_OBJECT_SIZE.pid = (uint)11;
+            PKEY_WPD_OBJECT_SIZE.pid = 11;
             // The size is taken from the local file now, so the file must not change before the
             // copy. For example, a 4096-byte file is declared as 4096 bytes, and the copy then
             // sends whatever the file holds at that point.
@@ -700,14 +700,14 @@ namespace JMTPUtilities
             PortableDeviceApiLib._tagpropertykey PKEY_WPD_OBJECT_ORIGINAL_FILE_NAME;
             PKEY_WPD_OBJECT_ORIGINAL_FILE_NAME = new PortableDeviceApiLib._tagpropertykey();
             PKEY_WPD_OBJECT_ORIGINAL_FILE_NAME.fmtid = new System.Guid(0xEF6B490D, 0x5CD8, 0x437A, 0xAF, 0xFC, 0xDA, 0x8B, 0x60, 0xEE, 0x4A, 0x3C);
-            PKEY_WPD_OBJECT_ORIGINAL_FILE_NAME.pid = (uint)12;
+            PKEY_WPD_OBJECT_ORIGINAL_FILE_NAME.pid = 12;
             values.SetStringValue(ref PKEY_WPD_OBJECT_ORIGINAL_FILE_NAME, Path.GetFileName(fileName));
 
             //EF6B490D - 5CD8 - 437A - AFFC - DA8B 60EE4A3C, 4 
             PortableDeviceApiLib._tagpropertykey PKEY_WPD_OBJECT_NAME;
             PKEY_WPD_OBJECT_NAME= new PortableDeviceApiLib._tagpropertykey();
             PKEY_WPD_OBJECT_NAME.fmtid = new System.Guid(0xEF6B490D, 0x5CD8, 0x437A, 0xAF, 0xFC, 0xDA, 0x8B, 0x60, 0xEE, 0x4A, 0x3C);
-            PKEY_WPD_OBJECT_NAME.pid = (uint)4;
+            PKEY_WPD_OBJECT_NAME.pid = 4;
             values.SetStringValue(ref PKEY_WPD_OBJECT_NAME, Path.GetFileName(fileName));
 
 
@@ -766,7 +766,7 @@ namespace JMTPUtilities
             }
             catch (Exception ex)
             {
-                result = "Błąd: MTP_TransferContentToDevice (" + ex.Message.ToString() + ")";
+                result = "Błąd: MTP_TransferContentToDevice (" + ex.Message + ")";
             }
             finally
             {

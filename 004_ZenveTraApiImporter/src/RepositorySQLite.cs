@@ -52,7 +52,7 @@ namespace ZenveTraApiImporter
                     using (var connection = new SqliteConnection("Data Source=" + baseFile))
                     {
                         connection.Open();
-                        DbCommand c = (DbCommand)connection.CreateCommand();
+                        DbCommand c = connection.CreateCommand();
 
                         // create table for export documents
 

@@ -80,9 +80,7 @@ namespace ZenveTraApi.Controllers
 
             foreach (InventoryDocument doc in transferContainer.Items)
             {
-                string chvk = " ---> ";
-
-                MessagePrinter.Standard(chvk, false);
+                MessagePrinter.Standard(" ---> ", false);
                 StatusEnum status;
                 string responseMessage = string.Empty;
                 bool isRejected = false;

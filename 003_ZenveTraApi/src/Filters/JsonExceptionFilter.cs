@@ -1,5 +1,6 @@
 using TalroRo.Models.API;
 using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Filters;
 using Microsoft.Extensions.Hosting;
@@ -40,7 +41,7 @@ namespace ZenveTraApi.Filters
             // Trimite rezultatul către client
             context.Result = new ObjectResult(apiError)
             {
-                StatusCode = 500
+                StatusCode = StatusCodes.Status500InternalServerError
 
             };
         }

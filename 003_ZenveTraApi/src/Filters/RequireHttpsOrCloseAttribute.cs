@@ -1,3 +1,4 @@
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Filters;
 
@@ -8,7 +9,7 @@ namespace ZenveTraApi.Filters
     {
         protected override void HandleNonHttpsRequest(AuthorizationFilterContext filterContext)
         {
-            filterContext.Result = new StatusCodeResult(400);
+            filterContext.Result = new StatusCodeResult(StatusCodes.Status400BadRequest);
         }
     }
 }

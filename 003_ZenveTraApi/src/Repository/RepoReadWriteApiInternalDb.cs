@@ -88,8 +88,8 @@ namespace ZenveTraApi.Repository
                 await dbConnection.OpenAsync();
                 // Both CREATE TABLE statements run in one transaction, so a failure in either
                 // leaves neither table behind.
-                transaction = (IDbTransaction)await dbConnection.BeginTransactionAsync();
-                var command = new SqliteCommand($"{API_DB_CREATION_SQL}", dbConnection, transaction as SqliteTransaction);
+                transaction = await dbConnection.BeginTransactionAsync();
+                var command = new SqliteCommand(API_DB_CREATION_SQL, dbConnection, transaction as SqliteTransaction);
                 await command.ExecuteNonQueryAsync();
                 transaction.Commit();
             }

@@ -17,15 +17,12 @@ namespace ElteTixCommon.Services
     public class DBSQLiteServices : IDBServices
     {
         private readonly SQLiteAsyncConnection _database;
-        bool storeDateTimeAsTicks;
 
         public DBSQLiteServices()
         {
-            string appdirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ElteTixSqliteDb.db");
-            string dbPath = Path.Combine(appdirectory);
-            // The assignment inside the call sets the field and passes false, so DateTime values
-            // are stored as text rather than ticks.
-            _database = new SQLiteAsyncConnection(dbPath, storeDateTimeAsTicks = false);
+            string dbPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ElteTixSqliteDb.db");
+            // DateTime values are stored as text rather than ticks.
+            _database = new SQLiteAsyncConnection(dbPath, storeDateTimeAsTicks: false);
             // Tables are created synchronously so no query can run before the schema exists.
             _database.CreateTableAsync<Devices>().Wait();
             _database.CreateTableAsync<Operations>().Wait();

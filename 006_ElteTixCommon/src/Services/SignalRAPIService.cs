@@ -91,8 +91,7 @@ namespace ElteTixCommon.Services
 
             hubConnection.On<string, string>("ReceiveMessage", (user, message) =>
             {
-                var newMessage = $"{message}";
-                lock (LastMessages) LastMessages.Add(newMessage);
+                lock (LastMessages) LastMessages.Add(message);
                 OnReceivedMessage?.Invoke(this, new MessageEventArgs(user, message));
             });
 
