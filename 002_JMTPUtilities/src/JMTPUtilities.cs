@@ -161,11 +161,11 @@ namespace JMTPUtilities
                 }
                 else
                 {
-                    // Only pid changes here; fmtid still holds the group set at 106. Pid 12 is the
+                    // Only pid changes here; fmtid still holds the group set above. Pid 12 is the
                     // key the upload writes as PKEY_WPD_OBJECT_ORIGINAL_FILE_NAME, so files are
                     // named by their original file name, while folders keep the pid 4 name. If
                     // this read throws, the catch returns a file whose Name is still the pid 4
-                    // value read at 102.
+                    // value read above.
                     tagNaam.pid = 12;
                     objectProperties.GetStringValue(ref tagNaam, out name);
                     return new PortableDeviceFile(objectId, name, isFile);
@@ -728,7 +728,7 @@ namespace JMTPUtilities
             IPortableDeviceContent content;
             mtp_device.Content(out content);
 
-            // 3 - Get required properties for the object to transfer
+            // Get required properties for the object to transfer
             IPortableDeviceValues values = GetRequiredPropertiesForContentType(fileName, parentObjectId);
             IStream tempStream;
             uint optimalTransferSizeBytes = 0;
@@ -737,14 +737,14 @@ namespace JMTPUtilities
             content.CreateObjectWithPropertiesAndData(values, out tempStream, ref optimalTransferSizeBytes, ref cookie);
             System.Runtime.InteropServices.ComTypes.IStream targetStream = tempStream as System.Runtime.InteropServices.ComTypes.IStream;
 
-            // 4 - Write the data to the device
+            // Write the data to the device
             try
             {
                 // Now the copy the source stream into the device's stream
                 // Using the optimal transfer buffer size to do the transfer
                 using (FileStream sourceStream = new System.IO.FileStream(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read))
                 {
-                    // The buffer is sized from the value the device reported at 605. If that value
+                    // The buffer is sized from the value the device reported above. If that value
                     // were 0, the first Read would return 0 and no data would be written before
                     // Commit.
                     var buffer = new byte[optimalTransferSizeBytes];
