@@ -44,7 +44,7 @@ namespace ZenveTra.Tests
         {
             var startInfo = new ProcessStartInfo("dotnet") { WorkingDirectory = Folder, RedirectStandardOutput = true };
             foreach (var arg in new[] { Path.Combine(AppContext.BaseDirectory, "ZenveTraApi.dll"), "--urls", Url,
-                         "--contentRoot", Path.Combine(Repo, "003_ZenveTraApi") }.Concat(_args))
+                         "--contentRoot", Path.Combine(Repo, "ZenveTraApi") }.Concat(_args))
                 startInfo.ArgumentList.Add(arg);
             _process = Process.Start(startInfo);
             _process.BeginOutputReadLine();
